@@ -95,6 +95,20 @@ public class LocationCube : MonoBehaviour
         SetColour(_colourId);             
     }
 
+    /// <summary>
+    /// Marks the cube exploded, so its guards ignore later calls, and takes it out of view.
+    /// </summary>
+    public void Explode()
+    {
+        if (_exploded)
+        {
+            return;
+        }
+
+        _exploded = true;
+        Destroy(gameObject);
+    }
+
     void Update()
     {
         
