@@ -218,14 +218,14 @@ public sealed class BuildingRules
         return _rules[index].icon;
     }
     /// <summary>
-    /// A negative index returns a default rule with a null icon, a clear colour and a null consumes
+    /// A negative index returns a default rule with a null icon, a clear colour and an empty consumes
     /// list.
     /// </summary>
     public BuildingRule GetRule(int index)
     {
         if(index < 0)
         {
-            return new BuildingRule();
+            return new BuildingRule { consumes = new List<int>() };
         }
         return _rules[index];
     }
