@@ -134,7 +134,7 @@ public sealed class BuildingRules
             }
 
             Color colour = Color.HSVToRGB(colourOffset, satMult * 0.6f, 1.0f * valMult);
-            Color subduedColour = Color.HSVToRGB(colourOffset, satMult * 0.6f, 1.0f * valMult);
+            Color subduedColour = Color.HSVToRGB(colourOffset, satMult * 0.3f, 0.6f * valMult);
             Color iconColour = Color.HSVToRGB(colourOffset, satMult * 0.35f, 1.0f);
             BuildingRule newRule = new BuildingRule(size,
                 colour,

@@ -28,8 +28,8 @@ public class LocationCube : MonoBehaviour
     }
 
     /// <summary>
-    /// Working buildings use the full colour and others the subdued one. With the current rules the
-    /// two colours are the same.
+    /// Working buildings use the full colour and others the subdued one, a duller version of the same
+    /// hue.
     /// </summary>
     public void SetColour(int ruleIndex)
     {
