@@ -64,7 +64,7 @@ namespace UnityEngine
     /// </summary>
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
+        private readonly float _fieldOfView = 60f;
 
         public static Camera main => (Camera)FindObjectOfType(typeof(Camera));
 
@@ -73,7 +73,7 @@ namespace UnityEngine
         /// </summary>
         public Vector3 ScreenToWorldPoint(Vector3 point)
         {
-            float halfHeight = (float)Math.Tan(fieldOfView * Math.PI / 360.0) * point.z;
+            float halfHeight = (float)Math.Tan(_fieldOfView * Math.PI / 360.0) * point.z;
             float halfWidth = halfHeight * Screen.width / Screen.height;
             return transform.position + new Vector3(
                 (point.x / Screen.width * 2f - 1f) * halfWidth,
