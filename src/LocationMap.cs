@@ -194,6 +194,13 @@ public class LocationMap : MonoBehaviour
     /// </summary>
     public void CheckForDanglingGroups(int x, int y)
     {
+        for (int mx = -_gridSize; mx <= _gridSize; mx++)
+        {
+            for (int my = -_gridSize; my < _gridSize; my++)
+            {
+                _Grid[mx][my].SetRoadgroup(-1);
+            }
+        }
         _roadsideThings = new List<List<LocationBuilding>>();
         _roadsideThings.Add(new List<LocationBuilding>());
         FloodfillRoadgroup(-_gridSize + 1, -_gridSize + 1, 0, true);

@@ -161,6 +161,30 @@ public class JobTests
     }
 
     [Fact]
+    public void AClusterWhoseLastLinkIsChiselledIntoTheOuterRoadStays()
+    {
+        // A 1×1 at (-8, y) beside a 1×1 on the edge at (-9, y); its other neighbours are away from the edge.
+        Func<int, int, bool> single = (x, y) => Square(Host.CubeAt(x, y)).Count() == 1;
+        Func<int, int, bool> inner = (x, y) => Square(Host.CubeAt(x, y)).All(c => Math.Max(Math.Abs(c.x), Math.Abs(c.y)) <= 8);
+        int row = int.MinValue;
+        for (int seed = 9; row == int.MinValue && seed < 29; seed++)
+        {
+            Host.Build(seed, false);
+            row = Enumerable.Range(-7, 15).FirstOrDefault(y => single(-9, y) && single(-8, y) && inner(-8, y + 1) && inner(-8, y - 1) && inner(-7, y), int.MinValue);
+        }
+        Host.Run("chisel");
+        LocationCube kept = Host.CubeAt(-8, row);
+
+        Host.Run($"tap -8 {row + 1}");
+        Host.Run($"tap -8 {row - 1}");
+        Host.Run($"tap -7 {row}");
+        Host.Run($"tap -9 {row}");
+
+        Assert.True(Host.Find<LocationMap>().GetAt(-9, row).IsRoad());
+        Assert.True(kept);
+    }
+
+    [Fact]
     public void PinchZoomDragPansWithoutBreakingAndSpreadZoomsInWithinItsClamp()
     {
         Host.Build(6, false);
