@@ -54,21 +54,23 @@ public static class Host
         }
         camera.transform.position = new Vector3(0f, 0f, -40f);
 
-        GameObject panel = new GameObject("SelectionPanel", typeof(RectTransform), typeof(SelectionManager));
-        panel.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 500f);
-        Child(panel, "BgSquare", typeof(Image));
-        Child(panel, "SelectionIcon", typeof(SVGImage));
-        Child(panel, "SelectionProductionDetails", typeof(RectTransform));
-
-        GameObject bar = new GameObject("ModeBar", typeof(ModeBar));
+        // Unity's order of Start between objects is unspecified; here the mode buttons' Start runs
+        // before that of the bar and the panel, which the default button's click reaches.
         foreach (ModeBar.Mode mode in Enum.GetValues(typeof(ModeBar.Mode)))
         {
-            ModeBarButton button = Child(bar, mode.ToString(), typeof(RectTransform), typeof(SVGImage), typeof(ModeBarButton)).GetComponent<ModeBarButton>();
+            ModeBarButton button = new GameObject(mode.ToString(), typeof(RectTransform), typeof(SVGImage), typeof(ModeBarButton)).GetComponent<ModeBarButton>();
             button._mode = mode;
             button._default = mode == ModeBar.Mode.Find;
             button._selectedSprite = new Sprite { name = mode + "Selected" };
             button._unselectedSprite = new Sprite { name = mode + "Unselected" };
         }
+        new GameObject("ModeBar", typeof(ModeBar));
+
+        GameObject panel = new GameObject("SelectionPanel", typeof(RectTransform), typeof(SelectionManager));
+        panel.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 500f);
+        Child(panel, "BgSquare", typeof(Image));
+        Child(panel, "SelectionIcon", typeof(SVGImage));
+        Child(panel, "SelectionProductionDetails", typeof(RectTransform));
 
         new GameObject("Map", typeof(LocationMap));
         PlayerLoop.RunFrame();

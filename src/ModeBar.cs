@@ -18,7 +18,7 @@ public class ModeBar : MonoBehaviour
     public List<ModeBarButton> _buttons;
 
     private SelectionManager _selectionManager;
-    void Start()
+    void Awake()
     {
         // Gathers the buttons once at start; buttons created later are not tracked.
         _buttons = ((ModeBarButton[])FindObjectsOfType(typeof(ModeBarButton))).ToList<ModeBarButton>();

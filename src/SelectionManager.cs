@@ -96,7 +96,7 @@ public class SelectionManager : MonoBehaviour
         }
 
     }
-    void Start()
+    void Awake()
     {
         _allCubes = new List<LocationCube>();
         _selectionBgColourSquare = transform.Find("BgSquare").GetComponent<Image>();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Unity.VectorGraphics;
 using UnityEngine;
@@ -39,7 +40,12 @@ public class JobTests
     [Fact]
     public void StartHasTheOuterRoadTheHubRowAndEachBuildingUnderItsCube()
     {
+        TextWriter error = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
         Host.Build(1, false);
+        Console.SetError(error);
+        Assert.DoesNotContain("Exception", log.ToString());
         LocationMap map = Host.Find<LocationMap>();
         Dictionary<(int x, int y), LocationCube> cover = new Dictionary<(int x, int y), LocationCube>();
         for (int x = -11; x <= 11; x++)

@@ -91,15 +91,20 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> scene = new List<GameObject>();
         internal static readonly List<Object> pendingDestroys = new List<Object>();
+        private static readonly HashSet<MonoBehaviour> _awoken = new HashSet<MonoBehaviour>();
         private static readonly HashSet<MonoBehaviour> _started = new HashSet<MonoBehaviour>();
 
         /// <summary>
-        /// One frame: Start for each scene MonoBehaviour not started yet, in creation order and
-        /// including those created meanwhile, but none that is to be destroyed; then Update for each
-        /// started one; then the deferred destroys.
+        /// One frame: Awake for each scene MonoBehaviour not awoken yet, as a scene loads; Start for
+        /// each one not started yet, in creation order and including those created meanwhile, but none
+        /// that is to be destroyed; then Update for each started one; then the deferred destroys.
         /// </summary>
         public static void RunFrame()
         {
+            foreach (MonoBehaviour behaviour in scene.SelectMany(go => go.components.OfType<MonoBehaviour>()).Where(_awoken.Add).ToList())
+            {
+                Call(behaviour, "Awake");
+            }
             for (int i = 0; i < scene.Count; i++)
             {
                 foreach (MonoBehaviour behaviour in scene[i].components.OfType<MonoBehaviour>().ToList())
@@ -132,12 +137,13 @@ namespace UnityEngine
         {
             scene.Clear();
             pendingDestroys.Clear();
+            _awoken.Clear();
             _started.Clear();
         }
 
         /// <summary>
-        /// Calls a method by name whatever its access, as Unity calls Start, Update and OnMouseUp. An
-        /// exception is logged and the frame goes on, as in Unity.
+        /// Calls a method by name whatever its access, as Unity calls Awake, Start, Update and
+        /// OnMouseUp. An exception is logged and the frame goes on, as in Unity.
         /// </summary>
         internal static void Call(object target, string methodName)
         {
