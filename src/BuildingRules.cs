@@ -149,10 +149,11 @@ public sealed class BuildingRules
 
             // Adds consumed types until a roll fails. This stops at a self-reference, or when an
             // already-built lower rule consumes i, which keeps direct mutual consumption out.
-            // Duplicates can still be added. Range(1, numIndex) excludes numIndex itself.
+            // Duplicates can still be added. Range excludes its upper bound, so numIndex + 1 lets the
+            // last type be consumed too.
             while (UnityEngine.Random.value < 0.6f)
             {
-                int consumed = UnityEngine.Random.Range(1, numIndex);
+                int consumed = UnityEngine.Random.Range(1, numIndex + 1);
                 if (consumed == i || _rules.Count > consumed && _rules[consumed].consumes.Contains(i))
                 {
                     break;

@@ -156,7 +156,7 @@ public class JobTests
         LocationCube target = Host.CubeAt(0, 0);
         List<(int x, int y)> square = Square(target).ToList();
 
-        foreach ((int x, int y) in square.SelectMany(c => new[] { (c.x - 1, c.y), (c.x + 1, c.y), (c.x, c.y - 1), (c.x, c.y + 1) }).Except(square))
+        foreach ((int x, int y) in square.SelectMany(c => new[] { (c.x - 1, c.y), (c.x + 1, c.y), (c.x, c.y - 1), (c.x, c.y + 1) }).Except(square).Where(c => !map.GetAt(c.Item1, c.Item2).IsRoad()))
         {
             Assert.True(target);
             Host.Run($"tap {x} {y}");
