@@ -42,6 +42,7 @@ public static class Host
         Resources.Add("OtherIcons/rightArrow", Icon("rightArrow"));
         GameObject cube = new GameObject("Cube", typeof(LocationCube), typeof(Renderer));
         cube.transform.localScale = new Vector3(0.95f, 0.95f, 0.95f);
+        cube.GetComponent<Renderer>().material = Resources.Load("Materials/White") as Material;
         Child(cube, "icon", typeof(SpriteRenderer));
         Child(cube, "selectionSquare", typeof(SpriteRenderer));
         Resources.Add("Prefabs/Cube", cube);

@@ -39,6 +39,8 @@ public class LocationCube : MonoBehaviour
         }
 
         _colourId = ruleIndex;
+        // Reading material below gives the renderer a copy; the one from the last call is freed here.
+        Destroy(GetComponent<Renderer>().material);
         GetComponent<Renderer>().material = Resources.Load("Materials/White") as Material;
 
         Color c;
