@@ -23,7 +23,7 @@ public class SelectionManager : MonoBehaviour
         {
             // Unity's bool conversion is false for destroyed objects, so cubes destroyed since the
             // list was built are skipped.
-            if (!!cube)
+            if (cube)
             {
                 cube.SetSelected(false);
             }
