@@ -52,8 +52,8 @@ public class PinchZoom : MonoBehaviour
         }
         else
         {
-            Vector2 prev = ScreenSpaceToNewSpace(Input.GetTouch(0).position);
-            Vector2 moveDiff = prev - _moveStart;
+            Vector2 current = ScreenSpaceToNewSpace(Input.GetTouch(0).position);
+            Vector2 moveDiff = current - _moveStart;
             if (moveDiff.magnitude > 0.01f)
             {
                 _moveCanBreak = false;
