@@ -56,9 +56,9 @@ public class LocationCube : MonoBehaviour
 
         // For the hub (-10) GetRule returns a default rule, so the icon is cleared.
         Sprite icon = BuildingRules.GetInstance.GetRule(ruleIndex).icon;
-        Color icc = BuildingRules.GetInstance.GetRule(ruleIndex).iconColour;
+        Color iconColour = BuildingRules.GetInstance.GetRule(ruleIndex).iconColour;
         transform.Find("icon").GetComponent<SpriteRenderer>().sprite = icon;
-        transform.Find("icon").GetComponent<SpriteRenderer>().color = icc;
+        transform.Find("icon").GetComponent<SpriteRenderer>().color = iconColour;
     }
 
     public void SetSize(int ruleIndex)
